@@ -548,7 +548,7 @@ namespace DrareBex.Controllers
                         Task.Run(() =>
                         {
                             DallefenEmail.EmailType = 2;
-                            DallefenEmail.SendEmail(emailId: deptRec.EmailId, "DALLEFEN Event Application", mailContent);
+                            DallefenEmail.SendEmail(recipientEmail: deptRec.EmailId, "DALLEFEN Event Application", mailContent);
                         });
                     }
                 }
@@ -586,7 +586,7 @@ namespace DrareBex.Controllers
                 Task.Run(() =>
                 {
                     DallefenEmail.EmailType = 1;
-                    DallefenEmail.SendEmail(emailId: model.EmailId, "DALLEFEN Account verification", mailContent);
+                    DallefenEmail.SendEmail(recipientEmail: model.EmailId, "DALLEFEN Account verification", mailContent);
                 });
             }
             catch (Exception ex)
@@ -682,7 +682,7 @@ namespace DrareBex.Controllers
                 Task.Run(() =>
                 {
                     DallefenEmail.EmailType = 2;
-                    DallefenEmail.SendEmail(emailId: customerRec.EmailId, "DALLEFEN Application Status Details", mailContent);
+                    DallefenEmail.SendEmail(recipientEmail: customerRec.EmailId, "DALLEFEN Application Status Details", mailContent);
                 });
                 return Json(new { code = 0, status = "success", record = customerRec });
             }
@@ -719,7 +719,7 @@ namespace DrareBex.Controllers
                 Task.Run(() =>
                 {
                     DallefenEmail.EmailType = 2;
-                    DallefenEmail.SendEmail(emailId: customerRec.EmailId, "DALLEFEN Application Status Details", mailContent);
+                    DallefenEmail.SendEmail(recipientEmail: customerRec.EmailId, "DALLEFEN Application Status Details", mailContent);
                 });
                 return Json(new { code = 0, status = "success", record = customerRec });
             }

@@ -1,0 +1,1 @@
+<%@ Application Inherits="Dallefen.MvcApplication" Language="C#" %>
