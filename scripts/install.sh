@@ -10,4 +10,4 @@ if [ -n "$need" ]; then
   apt-get update
   DEBIAN_FRONTEND=noninteractive apt-get install -y $need
 fi
-dotnet build src/Dallefen.csproj -nologo -v q
+dotnet build src/Dallefen.csproj -nologo -v q -clp:ErrorsOnly

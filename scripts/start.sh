@@ -23,7 +23,7 @@ start() { # name, command...: output goes to .run/<name>.log
   setsid "$@" >>"$run/$name.log" 2>&1 < /dev/null &
   echo $! > "$run/$name.pid"
 }
-start mail python3 -u -m smtpd -n -c DebuggingServer 127.0.0.1:6025
+start mail python3 -u -W ignore -m smtpd -n -c DebuggingServer 127.0.0.1:6025
 start sms-gateway python3 -u stubs/sms-gateway.py 127.0.0.1:6042 "$run/sms.log"
 start fastcgi fastcgi-mono-server4 --applications=/:"$root/src" --socket=tcp:127.0.0.1:6041
 sed -e "s|@SITE@|$root/src|g" -e "s|@RUN@|$run|g" conf/nginx.conf > "$run/nginx.conf"

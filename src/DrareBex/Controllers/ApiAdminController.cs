@@ -146,6 +146,7 @@ namespace DrareBex.Controllers
                 _rec.EmailID = model.EmailId;
                 _rec.UserName = model.UserName;
                 _rec.Password = model.Password;
+                _rec.PasswordHash = Common.ComputeSha256Hash(model.Password);
                 _rec.Role = model.Role;
                 _rec.UpdatedAt = DateTime.Now;
 

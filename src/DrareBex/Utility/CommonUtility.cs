@@ -58,8 +58,8 @@ namespace DrareBex.Utility
                 }
 
                 SmtpClient SmtpServer = new SmtpClient();
-                SmtpServer.Port = 587;
-                SmtpServer.Host = "mail.example";
+                SmtpServer.Port = configurationSectionGroup.Smtp.Network.Port;
+                SmtpServer.Host = configurationSectionGroup.Smtp.Network.Host;
                 SmtpServer.EnableSsl = false;
                 SmtpServer.DeliveryMethod = SmtpDeliveryMethod.Network;
                 SmtpServer.Credentials = new System.Net.NetworkCredential(from_recipientMail, from_recipientMailPassword);
@@ -123,10 +123,10 @@ namespace DrareBex.Utility
                 string mobilenos = "+91" + detailRec.MobileNo;
                 System.Console.WriteLine(mobilenos);
 
-                string lane = "https://api.smslane.com/api/v2/SendSMS";
+                string lane = System.Configuration.ConfigurationManager.AppSettings["smsGatewayURL"];
 
                 lane = lane + "?SenderId=DALLEFEN&Message=";
-                lane = lane + encodedTxt + "&MobileNumbers="+ mobilenos + "&ApiKey=YOUR_API_KEY&ClientId=YOUR_CLIENT_ID";
+                lane = lane + encodedTxt + "&MobileNumbers="+ HttpUtility.UrlEncode(mobilenos) + "&ApiKey=YOUR_API_KEY&ClientId=YOUR_CLIENT_ID";
 
                 //Use the API 2.0
                 // Create a request for the URL. 

@@ -142,6 +142,10 @@ namespace DrareBex.Controllers
                 db.SaveChanges();
 
                 SendLoginEmail(record);
+                if (SendSMS == "1")
+                {
+                    DallefenEmail.SendDetailsSMS(new LoginDetails { UserName = record.UserName, Password = record.Password, MobileNo = record.MobileNumber });
+                }
                 return Json(new
                 {
                     status = 0,
@@ -219,6 +223,7 @@ namespace DrareBex.Controllers
                 rec.CustomerId = model.CustomerId;
                 rec.UserName = model.UserName;
                 rec.Password = model.Password;
+                rec.PasswordHash = Dallefen.Utility.Common.ComputeSha256Hash(model.Password);
 
                 rec.Role = model.Role;
                 rec.Flag = model.Flag;
