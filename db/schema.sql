@@ -10,8 +10,8 @@ CREATE TABLE IF NOT EXISTS `dallefen_errorlogs` (
 
 CREATE TABLE IF NOT EXISTS `dallefen_customers` (
   `Id` INT NOT NULL AUTO_INCREMENT,
-  `EventId` INT NOT NULL,
-  `ReferenceId` INT NOT NULL,
+  `EventId` INT NOT NULL DEFAULT 0,
+  `ReferenceId` INT NOT NULL DEFAULT 0,
   `Name` LONGTEXT NULL,
   `Address` LONGTEXT NULL,
   `Organization` LONGTEXT NULL,
@@ -23,7 +23,7 @@ CREATE TABLE IF NOT EXISTS `dallefen_customers` (
   `GovernmentId` LONGTEXT NULL,
   `IdProof` LONGTEXT NULL,
   `EventDetails` LONGTEXT NULL,
-  `NoPeople` INT NOT NULL,
+  `NoPeople` INT NOT NULL DEFAULT 0,
   `EventTicket` LONGTEXT NULL,
   `EventCharity` LONGTEXT NULL,
   `TicketDetails` LONGTEXT NULL,
@@ -53,8 +53,8 @@ CREATE TABLE IF NOT EXISTS `dallefen_customers` (
   `EventPlan` LONGTEXT NULL,
   `CreatedAt` DATETIME NULL,
   `UpdatedAt` DATETIME NULL,
-  `Flag` INT NOT NULL,
-  `LetterFlag` INT NOT NULL,
+  `Flag` INT NOT NULL DEFAULT 0,
+  `LetterFlag` INT NOT NULL DEFAULT 0,
   `LetterGeneratedDate` DATETIME NULL,
   `TransactionNo` LONGTEXT NULL,
   PRIMARY KEY (`Id`)
@@ -62,10 +62,10 @@ CREATE TABLE IF NOT EXISTS `dallefen_customers` (
 
 CREATE TABLE IF NOT EXISTS `dallefen_verify_customers` (
   `Id` INT NOT NULL AUTO_INCREMENT,
-  `EventId` INT NOT NULL,
-  `DepartmentId` INT NOT NULL,
-  `CustomerId` INT NOT NULL,
-  `Flag` INT NOT NULL,
+  `EventId` INT NOT NULL DEFAULT 0,
+  `DepartmentId` INT NOT NULL DEFAULT 0,
+  `CustomerId` INT NOT NULL DEFAULT 0,
+  `Flag` INT NOT NULL DEFAULT 0,
   `CustomerEmail` LONGTEXT NULL,
   `Reason` LONGTEXT NULL,
   `Comments` LONGTEXT NULL,
@@ -77,9 +77,9 @@ CREATE TABLE IF NOT EXISTS `dallefen_verify_customers` (
 
 CREATE TABLE IF NOT EXISTS `dallefen_customer_details` (
   `Id` INT NOT NULL AUTO_INCREMENT,
-  `CustomerId` INT NOT NULL,
-  `DepartmentId` INT NOT NULL,
-  `DepartmentFlag` INT NOT NULL,
+  `CustomerId` INT NOT NULL DEFAULT 0,
+  `DepartmentId` INT NOT NULL DEFAULT 0,
+  `DepartmentFlag` INT NOT NULL DEFAULT 0,
   `CreatedAt` DATETIME NULL,
   `UpdatedAt` DATETIME NULL,
   PRIMARY KEY (`Id`)
@@ -95,7 +95,7 @@ CREATE TABLE IF NOT EXISTS `dallefen_events` (
   `StartBookingTime` TIME NULL,
   `EndBookingTime` TIME NULL,
   `CreatedAt` DATETIME NULL,
-  `Flag` INT NOT NULL,
+  `Flag` INT NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) DEFAULT CHARSET=utf8mb4;
 
@@ -106,7 +106,7 @@ CREATE TABLE IF NOT EXISTS `dallefen_event_lists` (
   `EventDescription` LONGTEXT NULL,
   `CreatedAt` DATETIME NULL,
   `UpdatedAt` DATETIME NULL,
-  `Flag` INT NOT NULL,
+  `Flag` INT NOT NULL DEFAULT 0,
   `CreatedBy` LONGTEXT NULL,
   `UpdatedBy` LONGTEXT NULL,
   PRIMARY KEY (`Id`)
@@ -114,16 +114,16 @@ CREATE TABLE IF NOT EXISTS `dallefen_event_lists` (
 
 CREATE TABLE IF NOT EXISTS `dallefen_event_lists_details` (
   `Id` INT NOT NULL AUTO_INCREMENT,
-  `EventId` INT NOT NULL,
+  `EventId` INT NOT NULL DEFAULT 0,
   `Place` LONGTEXT NULL,
   `CreatedAt` DATETIME NULL,
-  `Flag` INT NOT NULL,
+  `Flag` INT NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `EventSettingsDetails` (
   `Id` INT NOT NULL AUTO_INCREMENT,
-  `EventId` INT NOT NULL,
+  `EventId` INT NOT NULL DEFAULT 0,
   `Place` LONGTEXT NULL,
   `EventListDetails_Id` INT NULL,
   PRIMARY KEY (`Id`)
@@ -136,10 +136,10 @@ CREATE TABLE IF NOT EXISTS `dallefen_place` (
   `Description` LONGTEXT NULL,
   `CreatedAt` DATETIME NULL,
   `UpdatedAt` DATETIME NULL,
-  `Flag` INT NOT NULL,
+  `Flag` INT NOT NULL DEFAULT 0,
   `CreatedBy` LONGTEXT NULL,
   `UpdatedBy` LONGTEXT NULL,
-  `Capacity` INT NOT NULL,
+  `Capacity` INT NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) DEFAULT CHARSET=utf8mb4;
 
@@ -148,10 +148,10 @@ CREATE TABLE IF NOT EXISTS `dallefen_department_details` (
   `DepartmentName` LONGTEXT NULL,
   `AuthorityName` LONGTEXT NULL,
   `EmailId` LONGTEXT NULL,
-  `MobileNo` INT NOT NULL,
+  `MobileNo` INT NOT NULL DEFAULT 0,
   `CreatedAt` DATETIME NULL,
   `UpdatedAt` DATETIME NULL,
-  `Flag` INT NOT NULL,
+  `Flag` INT NOT NULL DEFAULT 0,
   `CreatedBy` LONGTEXT NULL,
   `UpdatedBy` LONGTEXT NULL,
   PRIMARY KEY (`Id`)
@@ -159,12 +159,12 @@ CREATE TABLE IF NOT EXISTS `dallefen_department_details` (
 
 CREATE TABLE IF NOT EXISTS `dallefen_settings` (
   `Id` INT NOT NULL AUTO_INCREMENT,
-  `EventId` INT NOT NULL,
-  `DepartmentId` INT NOT NULL,
+  `EventId` INT NOT NULL DEFAULT 0,
+  `DepartmentId` INT NOT NULL DEFAULT 0,
   `Department` LONGTEXT NULL,
   `CreatedAt` DATETIME NULL,
   `UpdatedAt` DATETIME NULL,
-  `Flag` INT NOT NULL,
+  `Flag` INT NOT NULL DEFAULT 0,
   `CreatedBy` LONGTEXT NULL,
   `UpdatedBy` LONGTEXT NULL,
   PRIMARY KEY (`Id`)
@@ -173,7 +173,7 @@ CREATE TABLE IF NOT EXISTS `dallefen_settings` (
 CREATE TABLE IF NOT EXISTS `dallefen_department_lists_details` (
   `Id` INT NOT NULL AUTO_INCREMENT,
   `Department` LONGTEXT NULL,
-  `DepartmentId` INT NOT NULL,
+  `DepartmentId` INT NOT NULL DEFAULT 0,
   `CreatedAt` DATETIME NULL,
   `Customer_Id` INT NULL,
   `Settings_Id` INT NULL,
@@ -186,28 +186,28 @@ CREATE TABLE IF NOT EXISTS `dallefen_news` (
   `News` LONGTEXT NULL,
   `CreatedBy` LONGTEXT NULL,
   `CreatedAt` DATETIME NULL,
-  `Flag` INT NOT NULL,
+  `Flag` INT NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `dallefen_meeting` (
   `Id` INT NOT NULL AUTO_INCREMENT,
-  `CustomerId` INT NOT NULL,
+  `CustomerId` INT NOT NULL DEFAULT 0,
   `MeetingDate` DATETIME NOT NULL,
   `StartTime` TIME NOT NULL,
   `EndTime` TIME NOT NULL,
   `Place` LONGTEXT NULL,
   `PurposeOfMeeting` LONGTEXT NULL,
   `CreatedAt` DATETIME NULL,
-  `Flag` INT NOT NULL,
+  `Flag` INT NOT NULL DEFAULT 0,
   PRIMARY KEY (`Id`)
 ) DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `dallefen_meeting_details` (
   `Id` INT NOT NULL AUTO_INCREMENT,
-  `MeetingId` INT NOT NULL,
-  `DepartmentId` INT NOT NULL,
-  `Flag` INT NOT NULL,
+  `MeetingId` INT NOT NULL DEFAULT 0,
+  `DepartmentId` INT NOT NULL DEFAULT 0,
+  `Flag` INT NOT NULL DEFAULT 0,
   `CreatedAt` DATETIME NULL,
   `UpdatedAt` DATETIME NULL,
   PRIMARY KEY (`Id`)
@@ -217,15 +217,15 @@ CREATE TABLE IF NOT EXISTS `dallefen_users` (
   `Id` INT NOT NULL AUTO_INCREMENT,
   `FirstName` LONGTEXT NULL,
   `Role` LONGTEXT NULL,
-  `CustomerId` INT NOT NULL,
-  `DepartmentId` INT NOT NULL,
+  `CustomerId` INT NOT NULL DEFAULT 0,
+  `DepartmentId` INT NOT NULL DEFAULT 0,
   `MobileNumber` LONGTEXT NULL,
   `EmailID` LONGTEXT NULL,
   `UserName` LONGTEXT NULL,
   `Address` LONGTEXT NULL,
   `Password` LONGTEXT NULL,
   `PasswordHash` LONGTEXT NULL,
-  `Flag` INT NOT NULL,
+  `Flag` INT NOT NULL DEFAULT 0,
   `CreatedAt` DATETIME NULL,
   `UpdatedAt` DATETIME NULL,
   PRIMARY KEY (`Id`)

@@ -445,7 +445,7 @@ namespace DrareBex.Controllers
                 if (model.Flag == 2)
                 {
                     rec1.Reason = model.Reason;
-                    Customer customerRec = db.Customers.FirstOrDefault(x => x.Id == model.Id);
+                    Customer customerRec = db.Customers.FirstOrDefault(x => x.Id == model.CustomerId);
                     string mailContent = "";
                     string path = Path.Combine(Server.MapPath("~/MailTemplates/DepartmentApplicationRejected-Template.html"));
                     using (StreamReader reader = new StreamReader(path))
@@ -475,7 +475,7 @@ namespace DrareBex.Controllers
                     db.Entry(custRec).State = System.Data.Entity.EntityState.Modified;
                     db.SaveChanges();
 
-                    Customer customerRec = db.Customers.FirstOrDefault(x => x.Id == model.Id);
+                    Customer customerRec = db.Customers.FirstOrDefault(x => x.Id == model.CustomerId);
                     string mailContent = "";
                     string path = Path.Combine(Server.MapPath("~/MailTemplates/DepartmentApplicationApproved-Template.html"));
                     using (StreamReader reader = new StreamReader(path))

@@ -130,8 +130,8 @@ namespace MySql.Data.Entity
             var args = function.Arguments.Select(Sql).ToList();
             switch (function.Function.Name)
             {
-                case "Contains":
-                    return "(LOCATE(" + args[1] + ", " + args[0] + ") > 0)";
+                case "IndexOf":
+                    return "LOCATE(" + args[0] + ", " + args[1] + ")";
                 case "Trim":
                     return "TRIM(" + args[0] + ")";
             }

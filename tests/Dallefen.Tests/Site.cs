@@ -1,11 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
 using Xunit;
@@ -15,42 +15,41 @@ namespace Dallefen.Tests
     // Calls the running site (scripts/start.sh) as its pages do, and reads MariaDB and the stand-ins' logs.
     public static class Site
     {
-        public const string Url = "http://127.0.0.1:6040/";
-        static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri(Url) };
+        static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:6040/") };
         static readonly string Run = Path.Combine(Root(), ".run");
         static readonly Lazy<string> AdminToken = new Lazy<string>(() =>
         {
             string name = Unique("admin");
-            Sql($"INSERT INTO dallefen_users (FirstName, Role, CustomerId, DepartmentId, UserName, Password, PasswordHash, Flag) VALUES ('Test Admin', 'ADMIN', 0, 0, '{name}', 'secret', SHA2('secret', 256), 2)");
+            Insert("dallefen_users", $"FirstName='Test Admin', Role='ADMIN', UserName='{name}', PasswordHash=SHA2('secret', 256), Flag=2");
             return Login(name, "secret");
         });
         static int counter;
 
         public static string Token => AdminToken.Value;
 
-        public static string Unique(string prefix) => prefix + DateTime.Now.Ticks + Interlocked.Increment(ref counter);
+        public static string Unique(string prefix) => prefix + DateTime.Now.Ticks % 100000000 + Interlocked.Increment(ref counter);
 
-        public static HttpResponseMessage Send(string path, object form, string token = null, string method = "POST")
+        public static HttpResponseMessage Send(string path, string form, string token = null)
         {
-            var request = new HttpRequestMessage(new HttpMethod(method), path);
+            var request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, path);
             if (form != null)
-                request.Content = new FormUrlEncodedContent(form.GetType().GetProperties().Select(p => new KeyValuePair<string, string>(p.Name.Replace("__", "."), p.GetValue(form)?.ToString())));
+                request.Content = new StringContent(form, Encoding.UTF8, "application/x-www-form-urlencoded");
             if (token != null)
                 request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
             return Http.Send(request);
         }
 
-        // POSTs the form with the admin's token and answers the JSON reply.
-        public static JsonNode Post(string path, object form = null, string token = "admin")
+        // POSTs the form ("a=1&b=2") with the admin's bearer token, or the one given, and answers the JSON reply.
+        public static JsonNode Post(string path, string form = "", string token = "admin")
         {
-            var response = Send(path, form ?? new { }, token == "admin" ? Token : token);
+            var response = Send(path, form, token == "admin" ? Token : token);
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             return JsonNode.Parse(response.Content.ReadAsStringAsync().Result);
         }
 
         public static string Login(string username, string password)
         {
-            var reply = Post("ApiUser/Login", new { username, password }, null);
+            var reply = Post("ApiUser/Login", $"username={username}&password={password}", null);
             Assert.Equal(0, (int)reply["status"]);
             return (string)JsonNode.Parse((string)reply["authToken1"]["Result"])["access_token"];
         }
@@ -64,6 +63,16 @@ namespace Dallefen.Tests
             return output;
         }
 
+        // Inserts a row ("Col='x', Other=1") and answers its Id.
+        public static int Insert(string table, string values) =>
+            int.Parse(Sql($"INSERT INTO {table} SET {values}; SELECT LAST_INSERT_ID()"));
+
+        public static int Customer(string name, string values = "Flag=0") =>
+            Insert("dallefen_customers", $"Name='{name}', EmailId='{name}@example.com', {values}");
+
+        public static int Department(string name) =>
+            Insert("dallefen_department_details", $"DepartmentName='{name}', EmailId='{name}@example.com', Flag=1");
+
         // Waits for the stand-in's log (mail.log or sms.log) to hold a text, and answers the log.
         public static string WaitForLog(string file, string text)
         {
@@ -72,6 +81,16 @@ namespace Dallefen.Tests
                 log = File.Exists(Path.Combine(Run, file)) ? File.ReadAllText(Path.Combine(Run, file)) : "";
             Assert.Contains(text, log);
             return log;
+        }
+
+        // Waits for a mail to the address and answers its subject and decoded body.
+        public static string Mail(string to)
+        {
+            string message = WaitForLog("mail.log", $"b'To: {to}'").Split("MESSAGE FOLLOWS").Last(m => m.Contains($"b'To: {to}'"));
+            var lines = message.Split('\n').Where(l => l.StartsWith("b'")).Select(l => l.Substring(2, l.Length - 3)).ToList();
+            int blank = lines.IndexOf("");
+            string body = string.Concat(lines.Skip(blank + 1));
+            return lines.First(l => l.StartsWith("Subject:")) + "\n" + Encoding.UTF8.GetString(Convert.FromBase64String(body));
         }
 
         static string Root()

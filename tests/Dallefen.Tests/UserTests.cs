@@ -1,0 +1,87 @@
+using System.Linq;
+using System.Net;
+using Xunit;
+using static Dallefen.Tests.Site;
+
+namespace Dallefen.Tests
+{
+    public class UserTests
+    {
+        static int SaveUser(string name, string extra = "")
+        {
+            var reply = Post("ApiUser/SaveUser", $"CustomerId=0&Role=USER&MobileNumber=98765&EmailID={name}@example.com&UserName={name}&Password=first{extra}");
+            Assert.Equal(0, (int)reply["status"]);
+            return (int)reply["usersdata"]["Id"];
+        }
+
+        [Fact]
+        public void LoginGivesATokenThatOpensAuthorizeActions()
+        {
+            Assert.Equal(HttpStatusCode.Unauthorized, Send("ApiUser/GetUsers", "").StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, Send("ApiUser/GetUsers", "", "not-a-token").StatusCode);
+            Assert.Equal(HttpStatusCode.OK, Send("ApiUser/GetUsers", "", Token).StatusCode);
+            var wrong = Post("ApiUser/Login", "username=nobody&password=wrong", null);
+            Assert.Equal(1, (int)wrong["status"]);
+            Assert.Equal("Invalid Username / Password", (string)wrong["message"]);
+        }
+
+        [Fact]
+        public void GetUsersFillsFirstNameFromTheCustomer()
+        {
+            string name = Unique("cust");
+            int customer = Customer(name);
+            string active = Unique("user"), inactive = Unique("user");
+            Insert("dallefen_users", $"Role='USER', CustomerId={customer}, UserName='{active}', Flag=1");
+            Insert("dallefen_users", $"Role='USER', CustomerId={customer}, UserName='{inactive}', Flag=0");
+            var users = Post("ApiUser/GetUsers")["usersdata"].AsArray();
+            Assert.Equal(name, (string)users.Single(u => (string)u["UserName"] == active)["FirstName"]);
+            Assert.DoesNotContain(users, u => (string)u["UserName"] == inactive);
+        }
+
+        [Fact]
+        public void SaveUserStoresTheHashAndSendsLoginDetails()
+        {
+            string name = Unique("user"), texted = Unique("user");
+            int id = SaveUser(name);
+            Assert.Equal("1\tfirst", Sql($"SELECT Flag, Password FROM dallefen_users WHERE Id={id} AND PasswordHash=SHA2('first', 256)"));
+            Assert.Contains($"User name: {name}<br>Password: first", Mail($"{name}@example.com"));
+            SaveUser(texted, "&SendSMS=1");
+            Assert.Contains($"+9198765\tTourism Office", WaitForLog("sms.log", $"UserName:{texted}, Password: first"));
+            Mail($"{texted}@example.com");
+            Assert.DoesNotContain($"UserName:{name},", WaitForLog("sms.log", texted));
+            Login(texted, "first");
+        }
+
+        [Fact]
+        public void UpdateUserChangesThePasswordThatSignsIn()
+        {
+            string name = Unique("user");
+            int id = SaveUser(name);
+            var reply = Post("ApiUser/UpdateUser", $"Id={id}&CustomerId=0&UserName={name}&Password=second&Role=USER&Flag=1");
+            Assert.Equal(0, (int)reply["status"]);
+            Login(name, "second");
+            Assert.Equal(1, (int)Post("ApiUser/Login", $"username={name}&password=first", null)["status"]);
+            Assert.Equal(3, (int)Post("ApiUser/UpdateUser", "Id=999999&UserName=x&Password=x")["status"]);
+        }
+
+        [Fact]
+        public void DeletedUserCannotSignIn()
+        {
+            string name = Unique("user");
+            int id = SaveUser(name);
+            Assert.Equal(0, (int)Post("ApiUser/DeleteUser", $"Id={id}")["status"]);
+            Assert.Equal("0", Sql($"SELECT Flag FROM dallefen_users WHERE Id={id}"));
+            Assert.Equal(1, (int)Post("ApiUser/Login", $"username={name}&password=first", null)["status"]);
+            Assert.Equal(3, (int)Post("ApiUser/DeleteUser", "Id=999999")["status"]);
+        }
+
+        [Fact]
+        public void SearchUserFindsCustomersWhoseIdContainsTheText()
+        {
+            int id = Customer(Unique("cust"));
+            var found = Post("ApiUser/SearchUser", $"CustomerId= {id} ")["data"].AsArray();
+            Assert.Equal(id, (int)found.Single()["Id"]);
+            Assert.Contains(Post("ApiUser/SearchUser", $"CustomerId={id % 10}")["data"].AsArray(), c => (int)c["Id"] == id);
+        }
+    }
+}
