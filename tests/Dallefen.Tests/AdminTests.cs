@@ -19,7 +19,7 @@ namespace Dallefen.Tests
             string name = Unique("adm");
             int id = SaveAdmin(name);
             Assert.Equal("2", Sql($"SELECT Flag FROM dallefen_users WHERE Id={id} AND PasswordHash=SHA2('first', 256)"));
-            Assert.Contains($"Dear {name},</p>\n<p>Your DALLEFEN admin login details:</p>\n<p>User name: {name}<br>Password: first", Mail($"{name}@example.com"));
+            Mail($"{name}@example.com", $"Dear {name},</p>\n<p>Your DALLEFEN admin login details:</p>\n<p>User name: {name}<br>Password: first");
             Login(name, "first");
             Assert.Contains(Post("ApiAdmin/GetAdmins")["data"].AsArray(), a => (int)a["Id"] == id);
         }
@@ -32,7 +32,7 @@ namespace Dallefen.Tests
             var reply = Post("ApiAdmin/UpdateAdmin", $"Id={id}&Name=Renamed&MobileNo=777&Role=ADMIN&EmailId={renamed}@example.com&UserName={renamed}&Password=second");
             Assert.Equal(0, (int)reply["status"]);
             Assert.Equal($"Renamed\t777\t{renamed}", Sql($"SELECT FirstName, MobileNumber, UserName FROM dallefen_users WHERE Id={id}"));
-            Assert.Contains($"User name: {renamed}<br>Password: second", Mail($"{renamed}@example.com"));
+            Mail($"{renamed}@example.com", $"User name: {renamed}<br>Password: second");
             Login(renamed, "second");
             Assert.Equal(3, (int)Post("ApiAdmin/UpdateAdmin", "Id=999999")["status"]);
         }
@@ -44,7 +44,7 @@ namespace Dallefen.Tests
             int id = SaveAdmin(name);
             Assert.Equal(0, (int)Post("ApiAdmin/DeleteAdmin", $"Id={id}")["status"]);
             Assert.DoesNotContain(Post("ApiAdmin/GetAdmins")["data"].AsArray(), a => (int)a["Id"] == id);
-            Assert.Contains("removed", Mail($"{name}@example.com").Split("Dear " + name)[1]);
+            Mail($"{name}@example.com", $"Dear {name},</p>\n<p>Your DALLEFEN login has been removed.");
             Assert.Equal(3, (int)Post("ApiAdmin/DeleteAdmin", "Id=999999")["status"]);
         }
 
@@ -78,7 +78,7 @@ namespace Dallefen.Tests
             int id = (int)reply["data"]["Id"];
             Assert.Equal($"{policeId}\n{fireId}", Sql($"SELECT DepartmentId FROM dallefen_meeting_details WHERE MeetingId={id} ORDER BY Id"));
             foreach (string to in new[] { police, fire, customer })
-                Assert.Contains("From 10:00:00 to 11:30:00<br>Place: Hall", Mail($"{to}@example.com"));
+                Mail($"{to}@example.com", "From 10:00:00 to 11:30:00<br>Place: Hall");
             Assert.Equal(customer, (string)Post("ApiAdmin/GetMeetings")["data"].AsArray().Single(m => (int)m["Id"] == id)["CustomerName"]);
         }
     }

@@ -83,13 +83,23 @@ namespace Dallefen.Tests
             return log;
         }
 
-        // Waits for a mail to the address and answers its subject and decoded body.
-        public static string Mail(string to)
+        // Waits for a mail to the address whose subject or decoded body holds the text, and answers them.
+        public static string Mail(string to, string text)
         {
-            string message = WaitForLog("mail.log", $"b'To: {to}'").Split("MESSAGE FOLLOWS").Last(m => m.Contains($"b'To: {to}'"));
+            string found = null;
+            for (int i = 0; i < 100 && found == null; i++, Thread.Sleep(100))
+            {
+                string log = File.Exists(Path.Combine(Run, "mail.log")) ? File.ReadAllText(Path.Combine(Run, "mail.log")) : "";
+                found = log.Split("MESSAGE FOLLOWS").Where(m => m.Contains($"b'To: {to}'") && m.Contains("END MESSAGE")).Select(Decode).FirstOrDefault(m => m.Contains(text));
+            }
+            Assert.True(found != null, $"no mail to {to} holds {text}");
+            return found;
+        }
+
+        static string Decode(string message)
+        {
             var lines = message.Split('\n').Where(l => l.StartsWith("b'")).Select(l => l.Substring(2, l.Length - 3)).ToList();
-            int blank = lines.IndexOf("");
-            string body = string.Concat(lines.Skip(blank + 1));
+            string body = string.Concat(lines.Skip(lines.IndexOf("") + 1));
             return lines.First(l => l.StartsWith("Subject:")) + "\n" + Encoding.UTF8.GetString(Convert.FromBase64String(body));
         }
 

@@ -44,10 +44,10 @@ namespace Dallefen.Tests
             string name = Unique("user"), texted = Unique("user");
             int id = SaveUser(name);
             Assert.Equal("1\tfirst", Sql($"SELECT Flag, Password FROM dallefen_users WHERE Id={id} AND PasswordHash=SHA2('first', 256)"));
-            Assert.Contains($"User name: {name}<br>Password: first", Mail($"{name}@example.com"));
+            Mail($"{name}@example.com", $"User name: {name}<br>Password: first");
             SaveUser(texted, "&SendSMS=1");
             Assert.Contains($"+9198765\tTourism Office", WaitForLog("sms.log", $"UserName:{texted}, Password: first"));
-            Mail($"{texted}@example.com");
+            Mail($"{texted}@example.com", "Password: first");
             Assert.DoesNotContain($"UserName:{name},", WaitForLog("sms.log", texted));
             Login(texted, "first");
         }
