@@ -39,15 +39,9 @@ namespace DrareBex.Utility
         }
         public static void logfile(Exception ex)
         {
-            try
-            {
-                string path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data", "error.log");
-                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
-                System.IO.File.AppendAllText(path, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + ex + Environment.NewLine);
-            }
-            catch (Exception)
-            {
-            }
+            string path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data", "error.log");
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+            System.IO.File.AppendAllText(path, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + ex + Environment.NewLine);
         }
         public static void LogMessage(string strMessage)
         {
