@@ -58,8 +58,6 @@ namespace MySql.Data.Entity
         {
             switch (e.ExpressionKind)
             {
-                case DbExpressionKind.Scan:
-                    return "SELECT * FROM " + Table(((DbScanExpression)e).Target);
                 case DbExpressionKind.Filter:
                     DbFilterExpression filter = (DbFilterExpression)e;
                     return "SELECT * FROM " + Source(filter.Input) + " WHERE " + Sql(filter.Predicate);
@@ -91,16 +89,8 @@ namespace MySql.Data.Entity
                     return "NULL";
                 case DbExpressionKind.Equals:
                     return Binary(e, "=");
-                case DbExpressionKind.NotEquals:
-                    return Binary(e, "<>");
-                case DbExpressionKind.LessThan:
-                    return Binary(e, "<");
-                case DbExpressionKind.LessThanOrEquals:
-                    return Binary(e, "<=");
                 case DbExpressionKind.GreaterThan:
                     return Binary(e, ">");
-                case DbExpressionKind.GreaterThanOrEquals:
-                    return Binary(e, ">=");
                 case DbExpressionKind.And:
                     return Binary(e, "AND");
                 case DbExpressionKind.Or:
@@ -115,10 +105,6 @@ namespace MySql.Data.Entity
                     return castType != null && castType.PrimitiveTypeKind == PrimitiveTypeKind.String
                         ? "CAST(" + Sql(cast.Argument) + " AS CHAR)"
                         : Sql(cast.Argument);
-                case DbExpressionKind.Case:
-                    DbCaseExpression caseExpression = (DbCaseExpression)e;
-                    return "(CASE" + string.Concat(caseExpression.When.Select((w, i) => " WHEN " + Sql(w) + " THEN " + Sql(caseExpression.Then[i])))
-                        + " ELSE " + Sql(caseExpression.Else) + " END)";
                 case DbExpressionKind.Function:
                     return Function((DbFunctionExpression)e);
             }
@@ -146,11 +132,7 @@ namespace MySql.Data.Entity
 
         private string Columns(DbExpression projection)
         {
-            DbNewInstanceExpression row = projection as DbNewInstanceExpression;
-            if (row == null)
-            {
-                return Sql(projection) + " AS `C1`";
-            }
+            DbNewInstanceExpression row = (DbNewInstanceExpression)projection;
             RowType type = (RowType)row.ResultType.EdmType;
             return string.Join(", ", row.Arguments.Select((a, i) => Sql(a) + " AS " + Quote(type.Properties[i].Name)));
         }
