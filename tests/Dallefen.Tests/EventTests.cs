@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -72,6 +73,24 @@ namespace Dallefen.Tests
             Assert.Equal(1, (int)reply["status"]);
             Assert.Contains("format", (string)reply["resp_msg"]);
             Assert.Equal(int.Parse(before) + 1, int.Parse(Sql("SELECT COUNT(*) FROM dallefen_errorlogs WHERE ErrorMessage LIKE '%format%'")));
+        }
+
+        [Fact]
+        public void ErrorGoesToTheLogFileWhenTheDatabaseCannotTakeIt()
+        {
+            string path = Path.Combine(Root(), "src", "App_Data", "error.log");
+            string before = File.Exists(path) ? File.ReadAllText(path) : "";
+            Sql("RENAME TABLE dallefen_errorlogs TO dallefen_errorlogs_away");
+            try
+            {
+                var reply = Post("ApiEvent/GetEventById", "Id=abc&EventPlaceId=1", null);
+                Assert.Equal(1, (int)reply["status"]);
+                Assert.Contains((string)reply["resp_msg"], File.ReadAllText(path).Substring(before.Length));
+            }
+            finally
+            {
+                Sql("RENAME TABLE dallefen_errorlogs_away TO dallefen_errorlogs");
+            }
         }
 
         [Fact]

@@ -10,6 +10,9 @@ using System.Text.Json.Nodes;
 using System.Threading;
 using Xunit;
 
+// The tests read rows that other tests insert (the latest booking, the active departments), so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Dallefen.Tests
 {
     // Calls the running site (scripts/start.sh) as its pages do, and reads MariaDB and the stand-ins' logs.
@@ -103,7 +106,7 @@ namespace Dallefen.Tests
             return lines.First(l => l.StartsWith("Subject:")) + "\n" + Encoding.UTF8.GetString(Convert.FromBase64String(body));
         }
 
-        static string Root()
+        public static string Root()
         {
             string dir = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "db", "schema.sql")))

@@ -41,15 +41,19 @@ namespace Dallefen.Tests
         [Fact]
         public void SaveUserStoresTheHashAndSendsLoginDetails()
         {
-            string name = Unique("user"), texted = Unique("user");
+            string name = Unique("user");
             int id = SaveUser(name);
             Assert.Equal("1\tfirst", Sql($"SELECT Flag, Password FROM dallefen_users WHERE Id={id} AND PasswordHash=SHA2('first', 256)"));
             Mail($"{name}@example.com", $"User name: {name}<br>Password: first");
-            SaveUser(texted, "&SendSMS=1");
-            Assert.Contains($"+9198765\tTourism Office", WaitForLog("sms.log", $"UserName:{texted}, Password: first"));
-            Mail($"{texted}@example.com", "Password: first");
-            Assert.DoesNotContain($"UserName:{name},", WaitForLog("sms.log", texted));
-            Login(texted, "first");
+            // Three in a row: a gateway reply left open would hold a connection and hang the third.
+            foreach (string texted in new[] { Unique("user"), Unique("user"), Unique("user") })
+            {
+                SaveUser(texted, "&SendSMS=1");
+                Assert.Contains($"+9198765\tTourism Office", WaitForLog("sms.log", $"UserName:{texted}, Password: first"));
+                Mail($"{texted}@example.com", "Password: first");
+                Login(texted, "first");
+            }
+            Assert.DoesNotContain($"UserName:{name},", WaitForLog("sms.log", "Tourism Office"));
         }
 
         [Fact]
@@ -80,7 +84,8 @@ namespace Dallefen.Tests
         {
             int id = Customer(Unique("cust"));
             var found = Post("ApiUser/SearchUser", $"CustomerId= {id} ")["data"].AsArray();
-            Assert.Equal(id, (int)found.Single()["Id"]);
+            Assert.Contains(found, c => (int)c["Id"] == id);
+            Assert.All(found, c => Assert.Contains(id.ToString(), ((int)c["Id"]).ToString()));
             Assert.Contains(Post("ApiUser/SearchUser", $"CustomerId={id % 10}")["data"].AsArray(), c => (int)c["Id"] == id);
         }
     }

@@ -142,6 +142,7 @@ namespace DrareBex.Utility
                 string responseFromServer = reader.ReadToEnd();
                 // Display the content.
                 System.Console.WriteLine(responseFromServer);
+                response.Close();
 
 
             }
