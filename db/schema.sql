@@ -148,7 +148,7 @@ CREATE TABLE IF NOT EXISTS `dallefen_department_details` (
   `DepartmentName` LONGTEXT NULL,
   `AuthorityName` LONGTEXT NULL,
   `EmailId` LONGTEXT NULL,
-  `MobileNo` INT NOT NULL DEFAULT 0,
+  `MobileNo` LONGTEXT NULL,
   `CreatedAt` DATETIME NULL,
   `UpdatedAt` DATETIME NULL,
   `Flag` INT NOT NULL DEFAULT 0,
@@ -156,6 +156,7 @@ CREATE TABLE IF NOT EXISTS `dallefen_department_details` (
   `UpdatedBy` LONGTEXT NULL,
   PRIMARY KEY (`Id`)
 ) DEFAULT CHARSET=utf8mb4;
+ALTER TABLE `dallefen_department_details` MODIFY `MobileNo` LONGTEXT NULL;
 
 CREATE TABLE IF NOT EXISTS `dallefen_settings` (
   `Id` INT NOT NULL AUTO_INCREMENT,

@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""Stand-in for the SMS gateway that DallefenEmail.SendDetailsSMS calls (GET .../api/v2/SendSMS).
+"""Stand-in for the SMS gateway that DallefenEmail.SendDetailsSMS calls (POST .../api/v2/SendSMS, form fields).
 
 Usage: sms-gateway.py HOST:PORT LOGFILE
 Records every message it is sent as one line "number<TAB>text" in LOGFILE and answers as a gateway does.
@@ -14,9 +14,9 @@ message_ids = itertools.count(1)
 
 
 class Gateway(BaseHTTPRequestHandler):
-    def do_GET(self):
+    def do_POST(self):
         url = urlparse(self.path)
-        query = parse_qs(url.query)
+        query = parse_qs(self.rfile.read(int(self.headers.get("Content-Length", 0))).decode())
         numbers = query.get("MobileNumbers", [""])[0]
         text = query.get("Message", [""])[0]
         if url.path != "/api/v2/SendSMS" or not numbers or not text:

@@ -91,7 +91,7 @@ namespace DrareBex.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
+        [Authorize]
         public ActionResult GetLetterDetails(string Username)
         {
             try
@@ -376,7 +376,7 @@ namespace DrareBex.Controllers
                     EmailId = model.EmailId,
                     GovernmentId = model.GovernmentId,
                     MobileNo = model.MobileNo,
-                    OrganizationMobileNo = model.MobileNo,
+                    OrganizationMobileNo = model.OrganizationMobileNo,
                     IdProof = model.IdProof,
                     EventDetails = model.EventDetails,
                     Organization = model.Organization,
@@ -453,7 +453,7 @@ namespace DrareBex.Controllers
                         mailContent = reader.ReadToEnd();
                     }
                     var name = customerRec.Name;
-                    mailContent = mailContent.Replace("{{name}}", name);
+                    mailContent = mailContent.Replace("{{name}}", HttpUtility.HtmlEncode(name));
                     mailContent = mailContent.Replace("{{reason}}", model.Reason);
                     mailContent = mailContent.Replace("{{departmentName}}", dept.DepartmentName);
                     Task.Run(() =>
@@ -483,7 +483,7 @@ namespace DrareBex.Controllers
                         mailContent = reader.ReadToEnd();
                     }
                     var name = customerRec.Name;
-                    mailContent = mailContent.Replace("{{name}}", name);
+                    mailContent = mailContent.Replace("{{name}}", HttpUtility.HtmlEncode(name));
                     mailContent = mailContent.Replace("{{departmentName}}", dept.DepartmentName);
                     Task.Run(() =>
                     {
@@ -581,7 +581,7 @@ namespace DrareBex.Controllers
                 {
                     name += " " + model.Name;
                 }
-                mailContent = mailContent.Replace("{{name}}", name);
+                mailContent = mailContent.Replace("{{name}}", HttpUtility.HtmlEncode(name));
                 mailContent = mailContent.Replace("{{link}}", "https://portal.example");
                 Task.Run(() =>
                 {
@@ -636,7 +636,7 @@ namespace DrareBex.Controllers
                 {
                     return Json(new { code = 3, status = "Customer data not Exists." });
                 }
-                rec.Flag = 0;
+                rec.Flag = 4; // 0 is a new application; 4 is in no customer list
                 rec.UpdatedAt = DateTime.Now;
                 db.Entry(rec).State = System.Data.Entity.EntityState.Modified;
                 db.SaveChanges();
@@ -667,7 +667,7 @@ namespace DrareBex.Controllers
                     mailContent = reader.ReadToEnd();
                 }
                 var name = customerRec.Name;
-                mailContent = mailContent.Replace("{{name}}", name);
+                mailContent = mailContent.Replace("{{name}}", HttpUtility.HtmlEncode(name));
                 customerRec.Flag = 2;
                 customerRec.UpdatedAt = DateTime.Now;
                 db.Entry(customerRec).State = System.Data.Entity.EntityState.Modified;
@@ -711,7 +711,7 @@ namespace DrareBex.Controllers
                     mailContent = reader.ReadToEnd();
                 }
                 var name = customerRec.Name;
-                mailContent = mailContent.Replace("{{name}}", name);
+                mailContent = mailContent.Replace("{{name}}", HttpUtility.HtmlEncode(name));
                 customerRec.Flag = 3;
                 customerRec.UpdatedAt = DateTime.Now;
                 db.Entry(customerRec).State = System.Data.Entity.EntityState.Modified;

@@ -18,10 +18,12 @@ namespace Dallefen.Tests
         {
             string name = Unique("adm");
             int id = SaveAdmin(name);
-            Assert.Equal("2", Sql($"SELECT Flag FROM dallefen_users WHERE Id={id} AND PasswordHash=SHA2('first', 256)"));
+            Assert.Equal("2\tNULL", Sql($"SELECT Flag, Password FROM dallefen_users WHERE Id={id} AND PasswordHash=SHA2('first', 256)"));
             Mail($"{name}@example.com", $"Dear {name},</p>\n<p>Your DALLEFEN admin login details:</p>\n<p>User name: {name}<br>Password: first");
             Login(name, "first");
-            Assert.Contains(Post("ApiAdmin/GetAdmins")["data"].AsArray(), a => (int)a["Id"] == id);
+            var admin = Post("ApiAdmin/GetAdmins")["data"].AsArray().Single(a => (int)a["Id"] == id);
+            Assert.Null(admin["Password"]);
+            Assert.Null(admin["PasswordHash"]);
         }
 
         [Fact]
@@ -33,6 +35,7 @@ namespace Dallefen.Tests
             Assert.Equal(0, (int)reply["status"]);
             Assert.Equal($"Renamed\t777\t{renamed}", Sql($"SELECT FirstName, MobileNumber, UserName FROM dallefen_users WHERE Id={id}"));
             Mail($"{renamed}@example.com", $"User name: {renamed}<br>Password: second");
+            Assert.Equal(0, (int)Post("ApiAdmin/UpdateAdmin", $"Id={id}&Name=Renamed&Role=ADMIN&EmailId={renamed}@example.com&UserName={renamed}")["status"]);
             Login(renamed, "second");
             Assert.Equal(3, (int)Post("ApiAdmin/UpdateAdmin", "Id=999999")["status"]);
         }

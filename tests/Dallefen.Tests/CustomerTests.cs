@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Net;
 using System.Text.Json.Nodes;
 using Xunit;
 using static Dallefen.Tests.Site;
@@ -23,10 +24,13 @@ namespace Dallefen.Tests
         public void SaveCustomerStoresTheApplicationAndWelcomesTheCustomer()
         {
             string name = Unique("cust");
-            var reply = Post("ApiCustomer/SaveCustomer", $"Name={name}&Organization=Acme&EmailId={name}@example.com&MobileNo=555&EventId=3&ReferenceId=4&NoPeople=120", null);
+            var reply = Post("ApiCustomer/SaveCustomer", $"Name={name}&Organization=Acme&EmailId={name}@example.com&MobileNo=555&OrganizationMobileNo=777&EventId=3&ReferenceId=4&NoPeople=120", null);
             Assert.Equal(0, (int)reply["code"]);
-            Assert.Equal("Acme\t555\t555\t4\t120", Sql($"SELECT Organization, MobileNo, OrganizationMobileNo, ReferenceId, NoPeople FROM dallefen_customers WHERE Id={reply["record"]["Id"]}"));
+            Assert.Equal("Acme\t555\t777\t4\t120", Sql($"SELECT Organization, MobileNo, OrganizationMobileNo, ReferenceId, NoPeople FROM dallefen_customers WHERE Id={reply["record"]["Id"]}"));
             Mail($"{name}@example.com", $"Dear Ms. Acme {name},");
+            string other = Unique("cust");
+            Send("ApiCustomer/SaveCustomer", $"{{\"Name\":\"<b>{other}</b>\",\"Organization\":\"Acme\",\"EmailId\":\"{other}@example.com\"}}", null, "application/json");
+            Mail($"{other}@example.com", $"Dear Ms. Acme &lt;b&gt;{other}&lt;/b&gt;,");
         }
 
         [Fact]
@@ -104,7 +108,8 @@ namespace Dallefen.Tests
             Insert("dallefen_users", $"Role='USER', CustomerId={customer}, UserName='{name}', Flag=1");
             Assert.Equal(1, (int)Post("ApiCustomer/SendPermissionLetter", $"CustomerId={customer}")["record"]["LetterFlag"]);
             Assert.NotNull(Find(Post("ApiCustomer/GetCustomers")["letters"], customer));
-            var letter = Post("ApiCustomer/GetLetterDetails", $"Username={name}", null);
+            Assert.Equal(HttpStatusCode.Unauthorized, Send("ApiCustomer/GetLetterDetails", $"Username={name}").StatusCode);
+            var letter = Post("ApiCustomer/GetLetterDetails", $"Username={name}");
             Assert.Equal($"{name} park", (string)letter["records"]["Place"]);
             Assert.Equal(customer, (int)letter["user"]["CustomerId"]);
         }
@@ -143,11 +148,12 @@ namespace Dallefen.Tests
         }
 
         [Fact]
-        public void DeleteCustomerClearsTheFlag()
+        public void DeletedCustomerLeavesTheCustomerLists()
         {
-            var (customer, _) = Application(Unique("cust"), "Flag=1");
-            Assert.Equal(0, (int)Post("ApiCustomer/DeleteCustomer", $"Id={customer}")["record"]["Flag"]);
-            Assert.Equal("0", Sql($"SELECT Flag FROM dallefen_customers WHERE Id={customer}"));
+            var (customer, _) = Application(Unique("cust"));
+            Assert.Equal(0, (int)Post("ApiCustomer/DeleteCustomer", $"Id={customer}")["code"]);
+            Assert.Null(Find(Post("ApiCustomer/GetCustomers")["records"], customer));
+            Assert.Null(Find(Post("ApiCustomer/GetCustomers2")["records"], customer));
             Assert.Equal(3, (int)Post("ApiCustomer/DeleteCustomer", "Id=999999")["code"]);
         }
 

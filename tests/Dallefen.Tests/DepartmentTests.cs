@@ -10,9 +10,9 @@ namespace Dallefen.Tests
         public void DepartmentIsSavedUpdatedListedAndDeleted()
         {
             string name = Unique("police");
-            var saved = Post("ApiDepartment/SaveDepartment", $"DepartmentName={name}&AuthorityName=Chief&EmailId={name}@example.com&MobileNo=12345&CreatedBy=admin")["details"];
+            var saved = Post("ApiDepartment/SaveDepartment", $"DepartmentName={name}&AuthorityName=Chief&EmailId={name}@example.com&MobileNo=9876543210&CreatedBy=admin")["details"];
             int id = (int)saved["Id"];
-            Assert.Equal("1\tChief\t12345", Sql($"SELECT Flag, AuthorityName, MobileNo FROM dallefen_department_details WHERE Id={id}"));
+            Assert.Equal("1\tChief\t9876543210", Sql($"SELECT Flag, AuthorityName, MobileNo FROM dallefen_department_details WHERE Id={id}"));
             var updated = Post("ApiDepartment/UpdateDepartment", $"Id={id}&DepartmentName={name}&AuthorityName=Deputy&EmailId=d@example.com&MobileNo=999&UpdatedBy=boss");
             Assert.Equal(0, (int)updated["status"]);
             Assert.Equal("Deputy\td@example.com\t999\tboss", Sql($"SELECT AuthorityName, EmailId, MobileNo, UpdatedBy FROM dallefen_department_details WHERE Id={id}"));

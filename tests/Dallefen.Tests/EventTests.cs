@@ -14,7 +14,8 @@ namespace Dallefen.Tests
         public void EventListIsSavedUpdatedListedAndDeleted()
         {
             string name = Unique("fest");
-            int id = (int)Post("ApiEvent/SaveEventList", $"EventName={name}&EventDescription=Music&CreatedBy=admin", null)["details"]["Id"];
+            Assert.Equal(System.Net.HttpStatusCode.Unauthorized, Send("ApiEvent/SaveEventList", $"EventName={name}").StatusCode);
+            int id = (int)Post("ApiEvent/SaveEventList", $"EventName={name}&EventDescription=Music&CreatedBy=admin")["details"]["Id"];
             Assert.Equal($"{name}\tMusic\t1", Sql($"SELECT EventName, EventDescription, Flag FROM dallefen_event_lists WHERE Id={id}"));
             Assert.Equal(0, (int)Post("ApiEvent/UpdateEventList", $"Id={id}&EventName=Renamed&EventDescription=Dance&UpdatedBy=boss")["status"]);
             Assert.Equal("Renamed\tDance\tboss", Sql($"SELECT EventName, EventDescription, UpdatedBy FROM dallefen_event_lists WHERE Id={id}"));

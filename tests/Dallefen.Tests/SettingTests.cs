@@ -22,14 +22,16 @@ namespace Dallefen.Tests
         public void SearchDepartmentFindsSettingsAndTheOtherDepartments()
         {
             int eventId = Insert("dallefen_event_lists", "EventName='Fest', Flag=1");
-            int police = Department(Unique("police")), fire = Department(Unique("fire"));
+            int police = Department(Unique("police")), fire = Department(Unique("fire")), health = Department(Unique("health"));
             Insert("dallefen_settings", $"EventId={eventId}, DepartmentId={police}, Department='Police', Flag=1");
+            Insert("dallefen_settings", $"EventId={eventId}, DepartmentId={health}, Department='Health', Flag=1");
             var reply = Post("ApiSetting/SearchDepartment", $"EventId={eventId}&EventIds={eventId}", null);
             Assert.Contains(reply["details"].AsArray(), s => (int)s["EventId"] == eventId);
-            Assert.Equal(police, (int)reply["sList"].AsArray().Single()["DepartmentId"]);
+            Assert.Equal(new[] { police, health }, reply["sList"].AsArray().Select(s => (int)s["DepartmentId"]));
             var others = reply["departDetails"].AsArray().Select(d => (int)d["Id"]).ToList();
             Assert.Contains(fire, others);
             Assert.DoesNotContain(police, others);
+            Assert.DoesNotContain(health, others);
         }
 
         [Fact]

@@ -32,11 +32,11 @@ namespace Dallefen.Tests
 
         public static string Unique(string prefix) => prefix + DateTime.Now.Ticks % 100000000 + Interlocked.Increment(ref counter);
 
-        public static HttpResponseMessage Send(string path, string form, string token = null)
+        public static HttpResponseMessage Send(string path, string form, string token = null, string type = "application/x-www-form-urlencoded")
         {
             var request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, path);
             if (form != null)
-                request.Content = new StringContent(form, Encoding.UTF8, "application/x-www-form-urlencoded");
+                request.Content = new StringContent(form, Encoding.UTF8, type);
             if (token != null)
                 request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
             return Http.Send(request);
@@ -54,7 +54,7 @@ namespace Dallefen.Tests
         {
             var reply = Post("ApiUser/Login", $"username={username}&password={password}", null);
             Assert.Equal(0, (int)reply["status"]);
-            return (string)JsonNode.Parse((string)reply["authToken1"]["Result"])["access_token"];
+            return (string)reply["authToken"]["access_token"];
         }
 
         public static string Sql(string query)

@@ -31,10 +31,13 @@ namespace Dallefen.Tests
             string name = Unique("cust");
             int customer = Customer(name);
             string active = Unique("user"), inactive = Unique("user");
-            Insert("dallefen_users", $"Role='USER', CustomerId={customer}, UserName='{active}', Flag=1");
+            Insert("dallefen_users", $"Role='USER', CustomerId={customer}, UserName='{active}', Password='pw', PasswordHash=SHA2('pw', 256), Flag=1");
             Insert("dallefen_users", $"Role='USER', CustomerId={customer}, UserName='{inactive}', Flag=0");
             var users = Post("ApiUser/GetUsers")["usersdata"].AsArray();
-            Assert.Equal(name, (string)users.Single(u => (string)u["UserName"] == active)["FirstName"]);
+            var user = users.Single(u => (string)u["UserName"] == active);
+            Assert.Equal(name, (string)user["FirstName"]);
+            Assert.Null(user["Password"]);
+            Assert.Null(user["PasswordHash"]);
             Assert.DoesNotContain(users, u => (string)u["UserName"] == inactive);
         }
 
@@ -43,13 +46,14 @@ namespace Dallefen.Tests
         {
             string name = Unique("user");
             int id = SaveUser(name);
-            Assert.Equal("1\tfirst", Sql($"SELECT Flag, Password FROM dallefen_users WHERE Id={id} AND PasswordHash=SHA2('first', 256)"));
+            Assert.Equal("1\tNULL", Sql($"SELECT Flag, Password FROM dallefen_users WHERE Id={id} AND PasswordHash=SHA2('first', 256)"));
             Mail($"{name}@example.com", $"User name: {name}<br>Password: first");
             // Three in a row: a gateway reply left open would hold a connection and hang the third.
             foreach (string texted in new[] { Unique("user"), Unique("user"), Unique("user") })
             {
                 SaveUser(texted, "&SendSMS=1");
                 Assert.Contains($"+9198765\tTourism Office", WaitForLog("sms.log", $"UserName:{texted}, Password: first"));
+                Assert.DoesNotContain($"UserName%3a{texted}", WaitForLog("sms-gateway.log", "/api/v2/SendSMS"));
                 Mail($"{texted}@example.com", "Password: first");
                 Login(texted, "first");
             }
@@ -63,9 +67,14 @@ namespace Dallefen.Tests
             int id = SaveUser(name);
             var reply = Post("ApiUser/UpdateUser", $"Id={id}&CustomerId=0&UserName={name}&Password=second&Role=USER&Flag=1");
             Assert.Equal(0, (int)reply["status"]);
-            Login(name, "second");
+            Assert.Equal(0, (int)Post("ApiUser/UpdateUser", $"Id={id}&CustomerId=0&UserName={name}&Role=USER&Flag=1")["status"]);
+            string token = Login(name, "second");
             Assert.Equal(1, (int)Post("ApiUser/Login", $"username={name}&password=first", null)["status"]);
             Assert.Equal(3, (int)Post("ApiUser/UpdateUser", "Id=999999&UserName=x&Password=x")["status"]);
+            // A user may not change an account, nor make one an admin.
+            Assert.Equal(HttpStatusCode.Unauthorized, Send("ApiUser/UpdateUser", $"Id={id}&UserName={name}&Role=ADMIN&Flag=1", token).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, Send("ApiAdmin/SaveAdmin", $"UserName={Unique("adm")}&Password=x&Role=ADMIN", token).StatusCode);
+            Assert.Equal("USER", Sql($"SELECT Role FROM dallefen_users WHERE Id={id}"));
         }
 
         [Fact]

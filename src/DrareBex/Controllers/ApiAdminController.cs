@@ -53,7 +53,7 @@ namespace DrareBex.Controllers
 
 
         [HttpPost]
-        [Authorize]
+        [Authorize(Roles = "ADMIN")]
         public ActionResult SaveAdmin(ApplicationUser model)
         {
             try
@@ -110,7 +110,7 @@ namespace DrareBex.Controllers
         }
 
         [HttpPost]
-        [Authorize]
+        [Authorize(Roles = "ADMIN")]
         public ActionResult UpdateAdmin(LoginDetails model)
         {
             try
@@ -145,8 +145,8 @@ namespace DrareBex.Controllers
                 _rec.Role = model.Role;
                 _rec.EmailID = model.EmailId;
                 _rec.UserName = model.UserName;
-                _rec.Password = model.Password;
-                _rec.PasswordHash = Common.ComputeSha256Hash(model.Password);
+                _rec.Password = model.Password ?? _rec.Password;
+                _rec.PasswordHash = model.Password == null ? _rec.PasswordHash : Common.ComputeSha256Hash(model.Password);
                 _rec.Role = model.Role;
                 _rec.UpdatedAt = DateTime.Now;
 
@@ -169,7 +169,7 @@ namespace DrareBex.Controllers
             }
         }
         [HttpPost]
-        [Authorize]
+        [Authorize(Roles = "ADMIN")]
         public ActionResult DeleteAdmin(LoginDetails model)
         {
             try

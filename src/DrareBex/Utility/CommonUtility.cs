@@ -60,7 +60,7 @@ namespace DrareBex.Utility
                 SmtpClient SmtpServer = new SmtpClient();
                 SmtpServer.Port = configurationSectionGroup.Smtp.Network.Port;
                 SmtpServer.Host = configurationSectionGroup.Smtp.Network.Host;
-                SmtpServer.EnableSsl = false;
+                SmtpServer.EnableSsl = configurationSectionGroup.Smtp.Network.EnableSsl;
                 SmtpServer.DeliveryMethod = SmtpDeliveryMethod.Network;
                 SmtpServer.Credentials = new System.Net.NetworkCredential(from_recipientMail, from_recipientMailPassword);
                 System.Console.WriteLine("routed");
@@ -125,13 +125,19 @@ namespace DrareBex.Utility
 
                 string lane = System.Configuration.ConfigurationManager.AppSettings["smsGatewayURL"];
 
-                lane = lane + "?SenderId=DALLEFEN&Message=";
-                lane = lane + encodedTxt + "&MobileNumbers="+ HttpUtility.UrlEncode(mobilenos) + "&ApiKey=YOUR_API_KEY&ClientId=YOUR_CLIENT_ID";
+                string form = "SenderId=DALLEFEN&Message=";
+                form = form + encodedTxt + "&MobileNumbers="+ HttpUtility.UrlEncode(mobilenos) + "&ApiKey=YOUR_API_KEY&ClientId=YOUR_CLIENT_ID";
 
                 //Use the API 2.0
-                // Create a request for the URL. 
+                // Create a request for the URL; the message (it holds the password) goes in the body, not the URL.
                 WebRequest request = WebRequest.Create(lane);
-                request.Method = "GET";
+                request.Method = "POST";
+                request.ContentType = "application/x-www-form-urlencoded";
+                byte[] formBytes = Encoding.UTF8.GetBytes(form);
+                using (Stream requestStream = request.GetRequestStream())
+                {
+                    requestStream.Write(formBytes, 0, formBytes.Length);
+                }
                 // Get the response.
                 WebResponse response = request.GetResponse();
                 // Get the stream containing content returned by the server.

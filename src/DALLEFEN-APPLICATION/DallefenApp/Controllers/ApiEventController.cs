@@ -39,7 +39,7 @@ namespace DrareBex.Controllers
 
         }
         [HttpPost]
-        [AllowAnonymous]
+        [Authorize]
         public ActionResult SaveEventList(EventList model)
         {
             try

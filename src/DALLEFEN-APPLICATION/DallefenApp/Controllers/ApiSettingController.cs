@@ -106,7 +106,7 @@ namespace DrareBex.Controllers
                 foreach (var rec in sdList)
                 {
                     Console.WriteLine(rec.DepartmentId);
-                    ldList = db.DepartmentDetails.Where(x => x.Id != rec.DepartmentId).ToList();
+                    ldList = db.DepartmentDetails.ToList().Where(x => !sdList.Any(s => s.DepartmentId == x.Id)).ToList();
                     
 
                 }

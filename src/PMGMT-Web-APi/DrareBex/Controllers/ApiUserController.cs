@@ -44,7 +44,7 @@ namespace DrareBex.Controllers
                 Console.WriteLine(requestParams);
                 var webApiURL = ConfigurationManager.AppSettings["webApiURL"];
                 Console.WriteLine("webapiurl" + webApiURL);
-                HttpResponseMessage response = client.PostAsync("http://localhost:6040/api/token", requestParams).Result; ;
+                HttpResponseMessage response = client.PostAsync(webApiURL + "api/token", requestParams).Result; ;
                 response.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
                 Console.WriteLine(response);
                 var authToken = response.Content.ReadAsAsync<BearerToken>().Result;
@@ -60,14 +60,14 @@ namespace DrareBex.Controllers
                     {
                         status = 1,
                         message = "Invalid Username / Password",
-                        authToken1
+                        authToken
                     });
 
                 return Json(new
                 {
                     status = 0,
                     message = "success",
-                    authToken1
+                    authToken
                 });
             }
             catch (Exception ex)
@@ -120,7 +120,7 @@ namespace DrareBex.Controllers
         }
 
         [HttpPost]
-        [Authorize]
+        [Authorize(Roles = "ADMIN")]
         public ActionResult SaveUser(Dallefen.Models.ApplicationUser model)
         {
             try
@@ -206,7 +206,7 @@ namespace DrareBex.Controllers
         }
 
         [HttpPost]
-        [Authorize]
+        [Authorize(Roles = "ADMIN")]
         public ActionResult UpdateUser(Dallefen.Models.ApplicationUser model)
         {
             try
@@ -222,8 +222,8 @@ namespace DrareBex.Controllers
                 }
                 rec.CustomerId = model.CustomerId;
                 rec.UserName = model.UserName;
-                rec.Password = model.Password;
-                rec.PasswordHash = Dallefen.Utility.Common.ComputeSha256Hash(model.Password);
+                rec.Password = model.Password ?? rec.Password;
+                rec.PasswordHash = model.Password == null ? rec.PasswordHash : Dallefen.Utility.Common.ComputeSha256Hash(model.Password);
 
                 rec.Role = model.Role;
                 rec.Flag = model.Flag;
@@ -249,7 +249,7 @@ namespace DrareBex.Controllers
         }
 
         [HttpPost]
-        [Authorize]
+        [Authorize(Roles = "ADMIN")]
         public ActionResult DeleteUser(int Id)
         {
             try

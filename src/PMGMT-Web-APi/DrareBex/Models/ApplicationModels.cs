@@ -249,7 +249,7 @@ namespace DrareBex.Models
            public string DepartmentName { get; set; }
            public string AuthorityName { get; set; }
            public string EmailId { get; set; }
-           public int MobileNo { get; set; }
+           public string MobileNo { get; set; }
            public DateTime? CreatedAt { get; set; }
            public DateTime? UpdatedAt { get; set; }
            public int Flag { get; set; }

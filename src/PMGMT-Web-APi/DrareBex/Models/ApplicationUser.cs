@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations.Schema;
+using System.Web.Script.Serialization;
 
 namespace Dallefen.Models
 {
@@ -15,7 +16,9 @@ namespace Dallefen.Models
         public string EmailID { get; set; }
         public string UserName { get; set; }
         public string Address { get; set; }
+        [NotMapped]
         public string Password { get; set; }
+        [ScriptIgnore]
         public string PasswordHash { get; set; }
         public int Flag { get; set; }
         public DateTime? CreatedAt { get; set; }
