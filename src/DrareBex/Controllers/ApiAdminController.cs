@@ -145,7 +145,7 @@ namespace DrareBex.Controllers
                 _rec.Role = model.Role;
                 _rec.EmailID = model.EmailId;
                 _rec.UserName = model.UserName;
-                _rec.Password = model.Password ?? _rec.Password;
+                _rec.Password = model.Password;
                 _rec.PasswordHash = model.Password == null ? _rec.PasswordHash : Common.ComputeSha256Hash(model.Password);
                 _rec.Role = model.Role;
                 _rec.UpdatedAt = DateTime.Now;

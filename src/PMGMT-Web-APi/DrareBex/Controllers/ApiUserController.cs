@@ -222,7 +222,7 @@ namespace DrareBex.Controllers
                 }
                 rec.CustomerId = model.CustomerId;
                 rec.UserName = model.UserName;
-                rec.Password = model.Password ?? rec.Password;
+                rec.Password = model.Password;
                 rec.PasswordHash = model.Password == null ? rec.PasswordHash : Dallefen.Utility.Common.ComputeSha256Hash(model.Password);
 
                 rec.Role = model.Role;
