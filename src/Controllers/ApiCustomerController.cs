@@ -97,22 +97,22 @@ namespace DrareBex.Controllers
             try
             {
                 var user = db.Users.FirstOrDefault(x => x.UserName == Username);
-                var region = db.Customers.FirstOrDefault(x => x.Id == user.CustomerId);
+                var customer = db.Customers.FirstOrDefault(x => x.Id == user.CustomerId);
                 var eventlist = db.EventLists.ToList();
                 var eventRec = db.Events.ToList();
-                var eventName = eventlist.FirstOrDefault(x => x.Id == region.EventId);
+                var eventName = eventlist.FirstOrDefault(x => x.Id == customer.EventId);
                 if (eventName != null)
                 {
-                    region.EventName = eventName.EventName;
+                    customer.EventName = eventName.EventName;
                 }
-                var eventRecord = eventRec.FirstOrDefault(x => x.Id == region.ReferenceId);
+                var eventRecord = eventRec.FirstOrDefault(x => x.Id == customer.ReferenceId);
                 if (eventRecord != null)
                 {
-                    region.Place = eventRecord.EventPlaceDetails;
-                    region.FromDate = eventRecord.StartBookingDate;
-                    region.ToDate = eventRecord.EndBookingDate;
+                    customer.Place = eventRecord.EventPlaceDetails;
+                    customer.FromDate = eventRecord.StartBookingDate;
+                    customer.ToDate = eventRecord.EndBookingDate;
                 }
-                return Json(new { code = 0, status = "success", records = region, user = user });
+                return Json(new { code = 0, status = "success", records = customer, user = user });
             }
             catch (Exception ex)
             {
@@ -430,21 +430,21 @@ namespace DrareBex.Controllers
         {
             try
             {
-                VerifyCustomer rec1 = db.VerifyCustomers.FirstOrDefault(x => x.CustomerId == model.CustomerId && x.DepartmentId == model.DepartmentId);
+                VerifyCustomer verifyRec = db.VerifyCustomers.FirstOrDefault(x => x.CustomerId == model.CustomerId && x.DepartmentId == model.DepartmentId);
                 DepartmentDetail dept = db.DepartmentDetails.FirstOrDefault(x => x.Id == model.DepartmentId);
-                if (rec1 == null)
+                if (verifyRec == null)
                 {
                     return Json(new { code = 3, status = "Customer data not Exists." });
                 }
-                rec1.Flag = model.Flag;
-                rec1.VerifiedBy = model.VerifiedBy;
-                rec1.VerifiedAt = DateTime.Now;
-                rec1.NocCopy = model.NocCopy;
-                rec1.Comments = model.Comments;
+                verifyRec.Flag = model.Flag;
+                verifyRec.VerifiedBy = model.VerifiedBy;
+                verifyRec.VerifiedAt = DateTime.Now;
+                verifyRec.NocCopy = model.NocCopy;
+                verifyRec.Comments = model.Comments;
 
                 if (model.Flag == 2)
                 {
-                    rec1.Reason = model.Reason;
+                    verifyRec.Reason = model.Reason;
                     Customer customerRec = db.Customers.FirstOrDefault(x => x.Id == model.CustomerId);
                     string mailContent = "";
                     string path = Path.Combine(Server.MapPath("~/MailTemplates/DepartmentApplicationRejected-Template.html"));
@@ -463,7 +463,7 @@ namespace DrareBex.Controllers
                     });
                 }
 
-                db.Entry(rec1).State = System.Data.Entity.EntityState.Modified;
+                db.Entry(verifyRec).State = System.Data.Entity.EntityState.Modified;
 
                 db.SaveChanges();
 
@@ -492,7 +492,7 @@ namespace DrareBex.Controllers
                     });
                 }
 
-                return Json(new { code = 0, status = "success", record = rec1 });
+                return Json(new { code = 0, status = "success", record = verifyRec });
             }
             catch (Exception ex)
             {
@@ -736,8 +736,8 @@ namespace DrareBex.Controllers
         {
             try
             {
-                Event recCust = db.Events.OrderByDescending(x => x.Id).FirstOrDefault();
-                return Json(new { code = 0, status = "success", eventrecord = recCust });
+                Event eventRec = db.Events.OrderByDescending(x => x.Id).FirstOrDefault();
+                return Json(new { code = 0, status = "success", eventrecord = eventRec });
             }
             catch (Exception ex)
             {

@@ -231,16 +231,16 @@ namespace DrareBex.Controllers
         {
             try
             {
-                LatestNews latestNewRecRecRec = new LatestNews
+                LatestNews newsRec = new LatestNews
                 {
                     News = model.News,
                     Flag = 1,
                     CreatedBy = model.CreatedBy,
                     CreatedAt = DateTime.Now,
                 };
-                db.Entry(latestNewRecRecRec).State = System.Data.Entity.EntityState.Added;
+                db.Entry(newsRec).State = System.Data.Entity.EntityState.Added;
                 db.SaveChanges();
-                return Json(new { status = 0, message = "success", data = latestNewRecRecRec });
+                return Json(new { status = 0, message = "success", data = newsRec });
             }
             catch (Exception ex)
             {

@@ -60,9 +60,9 @@ namespace DrareBex.Utility
             if (ex is DbEntityValidationException)
             {
                 StringBuilder strBuilder = new StringBuilder();
-                DbEntityValidationException sec = (DbEntityValidationException)ex;
+                DbEntityValidationException validationException = (DbEntityValidationException)ex;
 
-                foreach (var eve in sec.EntityValidationErrors)
+                foreach (var eve in validationException.EntityValidationErrors)
                 {
                     strBuilder.AppendFormat("{0} failed validation\n", eve.Entry.Entity.GetType());
                     foreach (var ve in eve.ValidationErrors)

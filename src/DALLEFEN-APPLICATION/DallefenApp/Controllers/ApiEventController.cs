@@ -302,9 +302,9 @@ namespace DrareBex.Controllers
                 int rId = Int32.Parse(Id);
                 int pId = Int32.Parse(EventPlaceId);
                 List<DrareBex.Models.Event> eList = db.Events.ToList();
-                EventListDetails pList = db.EventDetails.FirstOrDefault(x=>x.Id == pId && x.EventId == rId);
+                EventListDetails placeRec = db.EventDetails.FirstOrDefault(x=>x.Id == pId && x.EventId == rId);
                 
-                return Json(new { status = 0, resp_msg = "success", details = pList });
+                return Json(new { status = 0, resp_msg = "success", details = placeRec });
             }
             catch (Exception ex)
             {

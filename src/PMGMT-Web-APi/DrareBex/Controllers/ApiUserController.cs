@@ -48,11 +48,11 @@ namespace DrareBex.Controllers
                 response.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
                 Console.WriteLine(response);
                 var authToken = response.Content.ReadAsAsync<BearerToken>().Result;
-                var authToken1 = response.Content.ReadAsStringAsync();
-                Console.WriteLine("res : " + authToken1); ;
+                var responseText = response.Content.ReadAsStringAsync();
+                Console.WriteLine("res : " + responseText); ;
                 Console.WriteLine("response : " + response.StatusCode.ToString());
                 var httpStatusCode = response.StatusCode;
-                Console.WriteLine("responsestatus : " + @authToken1.Status.ToString());
+                Console.WriteLine("responsestatus : " + responseText.Status.ToString());
 
                 if (httpStatusCode == System.Net.HttpStatusCode.BadRequest)
 
@@ -297,7 +297,7 @@ namespace DrareBex.Controllers
                     model.CustomerId = "";
                 }
 
-                var mobinoQuery = db.Customers.Where(x => x.Id.ToString().Contains(model.CustomerId.Trim()));
+                var customerQuery = db.Customers.Where(x => x.Id.ToString().Contains(model.CustomerId.Trim()));
                 Console.WriteLine("=======>");
                 Console.WriteLine("=======>");
 
@@ -305,7 +305,7 @@ namespace DrareBex.Controllers
                 {
                     status = 0,
                     message = "success",
-                    data = mobinoQuery
+                    data = customerQuery
                 });
             }
             catch (Exception ex)
