@@ -523,7 +523,6 @@ namespace DrareBex.Controllers
                 }
                 else
                 {
-                    CustomerDetail id = new CustomerDetail();
                     for (int i = 0; i < model.DeptDetails.Count(); i++)
                     {
                         var row = model.DeptDetails[i];

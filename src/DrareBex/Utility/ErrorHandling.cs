@@ -22,7 +22,7 @@ namespace DrareBex.Utility
                 foreach (StackFrame frame in stackTrace.GetFrames())
                 {
                     if (frame.GetFileLineNumber() > 0 && frame != null)
-                        sb.AppendLine(string.Format($"{frame.GetFileName() + ": " + frame.GetFileLineNumber() + "," + Environment.NewLine}"));
+                        sb.AppendLine(frame.GetFileName() + ": " + frame.GetFileLineNumber() + "," + Environment.NewLine);
                 }
                 rec.Location = sb.ToString();
                 using (ApplicationDbContext db = new ApplicationDbContext())

@@ -298,10 +298,8 @@ namespace DrareBex.Controllers
         {
             try
             {
-                DrareBex.Models.Event obj = new DrareBex.Models.Event();
                 int rId = Int32.Parse(Id);
                 int pId = Int32.Parse(EventPlaceId);
-                List<DrareBex.Models.Event> eList = db.Events.ToList();
                 EventListDetails placeRec = db.EventDetails.FirstOrDefault(x=>x.Id == pId && x.EventId == rId);
                 
                 return Json(new { status = 0, resp_msg = "success", details = placeRec });

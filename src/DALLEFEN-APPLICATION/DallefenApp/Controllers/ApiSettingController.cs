@@ -92,7 +92,6 @@ namespace DrareBex.Controllers
         [AllowAnonymous]
         public ActionResult SearchDepartment (DepartmentSearchRecord model)
         {
-            List<Settings> sList = new List<Settings>();
             try
             {
                 if(model.EventId == null)
@@ -101,7 +100,6 @@ namespace DrareBex.Controllers
                 }
                 var list = db.Settings.Where(x => x.EventId.ToString().Contains(model.EventId.Trim()));
          var sdList = db.Settings.Where(x => x.EventId == model.EventIds).ToList();
-         var dList = db.DepartmentDetails.Where(x => x.Flag == 1).ToList();
                 List<DepartmentDetail> ldList = new List<DepartmentDetail>();
                 foreach (var rec in sdList)
                 {
@@ -122,7 +120,6 @@ namespace DrareBex.Controllers
         [Authorize]
         public ActionResult SearchPlaces(PlaceSearchRecord model)
         {
-            List<Settings> sList = new List<Settings>();
             try
             {
                 if (model.EventId == null)

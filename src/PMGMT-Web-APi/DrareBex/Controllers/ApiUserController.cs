@@ -44,12 +44,12 @@ namespace DrareBex.Controllers
                 Console.WriteLine(requestParams);
                 var webApiURL = ConfigurationManager.AppSettings["webApiURL"];
                 Console.WriteLine("webapiurl" + webApiURL);
-                HttpResponseMessage response = client.PostAsync(webApiURL + "api/token", requestParams).Result; ;
+                HttpResponseMessage response = client.PostAsync(webApiURL + "api/token", requestParams).Result;
                 response.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
                 Console.WriteLine(response);
                 var authToken = response.Content.ReadAsAsync<BearerToken>().Result;
                 var responseText = response.Content.ReadAsStringAsync();
-                Console.WriteLine("res : " + responseText); ;
+                Console.WriteLine("res : " + responseText);
                 Console.WriteLine("response : " + response.StatusCode.ToString());
                 var httpStatusCode = response.StatusCode;
                 Console.WriteLine("responsestatus : " + responseText.Status.ToString());
@@ -169,8 +169,7 @@ namespace DrareBex.Controllers
             try
             {
                 Console.WriteLine("sendLoginEmail");
-                string
-                mailContent = "";
+                string mailContent = "";
                 string filePath = System.IO.Path.Combine(Server.MapPath("~/MailTemplates/login-template.html"));
                 using (StreamReader reader = new StreamReader(filePath))
                 {
@@ -288,7 +287,6 @@ namespace DrareBex.Controllers
         [Authorize]
         public ActionResult SearchUser(UserSearchRecord model)
         {
-            List<DrareBex.Models.LoginDetails> recs = new List<DrareBex.Models.LoginDetails>();
             try
             {
 
