@@ -16,9 +16,9 @@ message_ids = itertools.count(1)
 class Gateway(BaseHTTPRequestHandler):
     def do_POST(self):
         url = urlparse(self.path)
-        query = parse_qs(self.rfile.read(int(self.headers.get("Content-Length", 0))).decode())
-        numbers = query.get("MobileNumbers", [""])[0]
-        text = query.get("Message", [""])[0]
+        form = parse_qs(self.rfile.read(int(self.headers.get("Content-Length", 0))).decode())
+        numbers = form.get("MobileNumbers", [""])[0]
+        text = form.get("Message", [""])[0]
         if url.path != "/api/v2/SendSMS" or not numbers or not text:
             status, reply = 400, {"ErrorCode": 1, "ErrorDescription": "MobileNumbers and Message are required", "Data": None}
         else:
