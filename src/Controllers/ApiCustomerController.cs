@@ -735,8 +735,8 @@ namespace DrareBex.Controllers
         {
             try
             {
-                Event eventRec = db.Events.OrderByDescending(x => x.Id).FirstOrDefault();
-                return Json(new { code = 0, status = "success", eventrecord = eventRec });
+                Event eventRecord = db.Events.OrderByDescending(x => x.Id).FirstOrDefault();
+                return Json(new { code = 0, status = "success", eventrecord = eventRecord });
             }
             catch (Exception ex)
             {
