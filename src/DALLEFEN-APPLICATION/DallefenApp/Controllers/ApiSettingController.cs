@@ -101,12 +101,9 @@ namespace DrareBex.Controllers
                 var list = db.Settings.Where(x => x.EventId.ToString().Contains(model.EventId.Trim()));
          var sdList = db.Settings.Where(x => x.EventId == model.EventIds).ToList();
                 List<DepartmentDetail> ldList = new List<DepartmentDetail>();
-                foreach (var rec in sdList)
+                if (sdList.Count > 0)
                 {
-                    Console.WriteLine(rec.DepartmentId);
                     ldList = db.DepartmentDetails.ToList().Where(x => !sdList.Any(s => s.DepartmentId == x.Id)).ToList();
-                    
-
                 }
                 return Json(new { status = 0, resp_msg = "success", details = list, departDetails = ldList,sList=sdList});
             }
