@@ -48,11 +48,11 @@ namespace DrareBex.Controllers
                 response.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
                 Console.WriteLine(response);
                 var authToken = response.Content.ReadAsAsync<BearerToken>().Result;
-                var responseText = response.Content.ReadAsStringAsync();
-                Console.WriteLine("res : " + responseText);
+                var responseTextTask = response.Content.ReadAsStringAsync();
+                Console.WriteLine("res : " + responseTextTask);
                 Console.WriteLine("response : " + response.StatusCode.ToString());
                 var httpStatusCode = response.StatusCode;
-                Console.WriteLine("responsestatus : " + responseText.Status.ToString());
+                Console.WriteLine("responsestatus : " + responseTextTask.Status.ToString());
 
                 if (httpStatusCode == System.Net.HttpStatusCode.BadRequest)
 
